@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using ICSharpCode.SharpZipLib.Zip;
+
+namespace ZipTool
+{
+	public class ZipHandler
+	{
+		public static bool ExtractFile(string zipFilePath, string extractPath)
+		{
+			bool result = true;
+			if (!File.Exists(zipFilePath))
+			{
+				Logger.Log.Error("Extract file error. Msg: Cannot find file '{0}'", (object)zipFilePath);
+				return false;
+			}
+			try
+			{
+				using (ZipInputStream zipInputStream = new ZipInputStream(File.OpenRead(zipFilePath.Trim())))
+				{
+					string text = extractPath;
+					string text2 = " ";
+					ZipEntry nextEntry;
+					while ((nextEntry = zipInputStream.GetNextEntry()) != null)
+					{
+						text2 = Path.GetDirectoryName(nextEntry.Name);
+						if (text2.IndexOf("\\") >= 0)
+						{
+							text2 = text2.Substring(0, text2.IndexOf("\\") + 1);
+						}
+						string directoryName = Path.GetDirectoryName(nextEntry.Name);
+						string fileName = Path.GetFileName(nextEntry.Name);
+						if (directoryName != " ")
+						{
+							text = extractPath + "\\" + directoryName;
+							// A separator is appended so that the target folder itself compares
+							// equal to the root and passes.
+							if (!IsInsideFolder(extractPath, text + "\\"))
+							{
+								throw new InvalidDataException(string.Format("Entry '{0}' lies outside the target folder", nextEntry.Name));
+							}
+							if (!Directory.Exists(text))
+							{
+								Directory.CreateDirectory(text);
+							}
+						}
+						else if (directoryName == " " && fileName != "")
+						{
+							text = extractPath;
+						}
+						else if (directoryName != " " && fileName != "" && directoryName.IndexOf("\\") > 0)
+						{
+							text = extractPath + "\\" + directoryName;
+						}
+						if (directoryName == text2)
+						{
+							text = extractPath + "\\" + text2;
+						}
+						if (fileName != string.Empty)
+						{
+							// Every file path is checked before File.Create, so no entry is
+							// written outside extractPath.
+							if (!IsInsideFolder(extractPath, text + "\\" + fileName))
+							{
+								throw new InvalidDataException(string.Format("Entry '{0}' lies outside the target folder", nextEntry.Name));
+							}
+							FileStream fileStream = File.Create(text + "\\" + fileName);
+							int num = 262144;
+							byte[] array = new byte[num];
+							// Copies in 256 KB chunks until Read returns zero at the end of the
+							// current entry.
+							while (true)
+							{
+								num = zipInputStream.Read(array, 0, array.Length);
+								if (num <= 0)
+								{
+									break;
+								}
+								fileStream.Write(array, 0, num);
+							}
+							fileStream.Close();
+						}
+					}
+					zipInputStream.Close();
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger.Log.Error("Extract file error. Msg: {0}", (object)ex);
+				// Any failure while reading or writing removes the archive itself, and the caller
+				// only sees false.
+				File.Delete(zipFilePath);
+				result = false;
+			}
+			return result;
+		}
+
+		private static bool IsInsideFolder(string baseFolder, string path)
+		{
+			// The trailing separator keeps a sibling such as "C:\out2" from matching a base of
+			// "C:\out". GetFullPath resolves ".." segments first, so an entry like "..\x" is
+			// compared by where it really lands.
+			string root = Path.GetFullPath(baseFolder + "\\");
+			string full = Path.GetFullPath(path);
+			return full.StartsWith(root, StringComparison.OrdinalIgnoreCase);
+		}
+	}
+}
