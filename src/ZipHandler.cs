@@ -32,10 +32,10 @@ namespace ZipTool
 						string fileName = Path.GetFileName(nextEntry.Name);
 						if (directoryName != " ")
 						{
-							text = extractPath + "\\" + directoryName;
+							text = extractPath + Path.DirectorySeparatorChar + directoryName;
 							// A separator is appended so that the target folder itself compares
 							// equal to the root and passes.
-							if (!IsInsideFolder(extractPath, text + "\\"))
+							if (!IsInsideFolder(extractPath, text + Path.DirectorySeparatorChar))
 							{
 								throw new InvalidDataException(string.Format("Entry '{0}' lies outside the target folder", nextEntry.Name));
 							}
@@ -54,17 +54,17 @@ namespace ZipTool
 						}
 						if (directoryName == text2)
 						{
-							text = extractPath + "\\" + text2;
+							text = extractPath + Path.DirectorySeparatorChar + text2;
 						}
 						if (fileName != string.Empty)
 						{
 							// Every file path is checked before File.Create, so no entry is
 							// written outside extractPath.
-							if (!IsInsideFolder(extractPath, text + "\\" + fileName))
+							if (!IsInsideFolder(extractPath, text + Path.DirectorySeparatorChar + fileName))
 							{
 								throw new InvalidDataException(string.Format("Entry '{0}' lies outside the target folder", nextEntry.Name));
 							}
-							FileStream fileStream = File.Create(text + "\\" + fileName);
+							FileStream fileStream = File.Create(text + Path.DirectorySeparatorChar + fileName);
 							int num = 262144;
 							byte[] array = new byte[num];
 							// Copies in 256 KB chunks until Read returns zero at the end of the
@@ -100,7 +100,7 @@ namespace ZipTool
 			// The trailing separator keeps a sibling such as "C:\out2" from matching a base of
 			// "C:\out". GetFullPath resolves ".." segments first, so an entry like "..\x" is
 			// compared by where it really lands.
-			string root = Path.GetFullPath(baseFolder + "\\");
+			string root = Path.GetFullPath(baseFolder + Path.DirectorySeparatorChar);
 			string full = Path.GetFullPath(path);
 			return full.StartsWith(root, StringComparison.OrdinalIgnoreCase);
 		}
