@@ -64,21 +64,23 @@ namespace ZipTool
 							{
 								throw new InvalidDataException(string.Format("Entry '{0}' lies outside the target folder", nextEntry.Name));
 							}
-							FileStream fileStream = File.Create(text + Path.DirectorySeparatorChar + fileName);
-							int num = 262144;
-							byte[] array = new byte[num];
-							// Copies in 256 KB chunks until Read returns zero at the end of the
-							// current entry.
-							while (true)
+							using (FileStream fileStream = File.Create(text + Path.DirectorySeparatorChar + fileName))
 							{
-								num = zipInputStream.Read(array, 0, array.Length);
-								if (num <= 0)
+								int num = 262144;
+								byte[] array = new byte[num];
+								// Copies in 256 KB chunks until Read returns zero at the end of the
+								// current entry.
+								while (true)
 								{
-									break;
+									num = zipInputStream.Read(array, 0, array.Length);
+									if (num <= 0)
+									{
+										break;
+									}
+									fileStream.Write(array, 0, num);
 								}
-								fileStream.Write(array, 0, num);
+								fileStream.Close();
 							}
-							fileStream.Close();
 						}
 					}
 					zipInputStream.Close();
@@ -87,9 +89,8 @@ namespace ZipTool
 			catch (Exception ex)
 			{
 				Logger.Log.Error("Extract file error. Msg: {0}", (object)ex);
-				// Any failure while reading or writing removes the archive itself, and the caller
+				// Any failure while reading or writing leaves the archive in place, and the caller
 				// only sees false.
-				File.Delete(zipFilePath);
 				result = false;
 			}
 			return result;

@@ -50,7 +50,7 @@ namespace ZipTool
 			string zipFilePath = MakeZip(name);
 			Assert.False(ZipHandler.ExtractFile(zipFilePath, Path.Combine(folder, "out")));
 			Assert.False(File.Exists(Path.Combine(folder, "out", name)));
-			Assert.False(File.Exists(zipFilePath));
+			Assert.True(File.Exists(zipFilePath));
 		}
 	}
 }
