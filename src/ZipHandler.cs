@@ -11,7 +11,7 @@ namespace ZipTool
 			bool result = true;
 			if (!File.Exists(zipFilePath))
 			{
-				Logger.Log.Error("Extract file error. Msg: Cannot find file '{0}'", (object)zipFilePath);
+				Logger.Log.Error("Extract file error. Msg: Cannot find file '{0}'", zipFilePath);
 				return false;
 			}
 			try
@@ -88,7 +88,7 @@ namespace ZipTool
 			}
 			catch (Exception ex)
 			{
-				Logger.Log.Error("Extract file error. Msg: {0}", (object)ex);
+				Logger.Log.Error("Extract file error. Msg: {0}", ex);
 				// Any failure while reading or writing leaves the archive in place, and the caller
 				// only sees false.
 				result = false;
