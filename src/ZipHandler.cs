@@ -18,53 +18,53 @@ namespace ZipTool
 			{
 				using (ZipInputStream zipInputStream = new ZipInputStream(File.OpenRead(zipFilePath.Trim())))
 				{
-					string text = extractPath;
-					string text2 = " ";
+					string entryFolder = extractPath;
+					string topFolder = " ";
 					ZipEntry nextEntry;
 					while ((nextEntry = zipInputStream.GetNextEntry()) != null)
 					{
-						text2 = Path.GetDirectoryName(nextEntry.Name);
-						if (text2.IndexOf("\\") >= 0)
+						topFolder = Path.GetDirectoryName(nextEntry.Name);
+						if (topFolder.IndexOf("\\") >= 0)
 						{
-							text2 = text2.Substring(0, text2.IndexOf("\\") + 1);
+							topFolder = topFolder.Substring(0, topFolder.IndexOf("\\") + 1);
 						}
 						string directoryName = Path.GetDirectoryName(nextEntry.Name);
 						string fileName = Path.GetFileName(nextEntry.Name);
 						if (directoryName != " ")
 						{
-							text = extractPath + Path.DirectorySeparatorChar + directoryName;
+							entryFolder = extractPath + Path.DirectorySeparatorChar + directoryName;
 							// A separator is appended so that the target folder itself compares
 							// equal to the root and passes.
-							if (!IsInsideFolder(extractPath, text + Path.DirectorySeparatorChar))
+							if (!IsInsideFolder(extractPath, entryFolder + Path.DirectorySeparatorChar))
 							{
 								throw new InvalidDataException(string.Format("Entry '{0}' lies outside the target folder", nextEntry.Name));
 							}
-							if (!Directory.Exists(text))
+							if (!Directory.Exists(entryFolder))
 							{
-								Directory.CreateDirectory(text);
+								Directory.CreateDirectory(entryFolder);
 							}
 						}
 						else if (directoryName == " " && fileName != "")
 						{
-							text = extractPath;
+							entryFolder = extractPath;
 						}
 						else if (directoryName != " " && fileName != "" && directoryName.IndexOf("\\") > 0)
 						{
-							text = extractPath + "\\" + directoryName;
+							entryFolder = extractPath + "\\" + directoryName;
 						}
-						if (directoryName == text2)
+						if (directoryName == topFolder)
 						{
-							text = extractPath + Path.DirectorySeparatorChar + text2;
+							entryFolder = extractPath + Path.DirectorySeparatorChar + topFolder;
 						}
 						if (fileName != string.Empty)
 						{
 							// Every file path is checked before File.Create, so no entry is
 							// written outside extractPath.
-							if (!IsInsideFolder(extractPath, text + Path.DirectorySeparatorChar + fileName))
+							if (!IsInsideFolder(extractPath, entryFolder + Path.DirectorySeparatorChar + fileName))
 							{
 								throw new InvalidDataException(string.Format("Entry '{0}' lies outside the target folder", nextEntry.Name));
 							}
-							using (FileStream fileStream = File.Create(text + Path.DirectorySeparatorChar + fileName))
+							using (FileStream fileStream = File.Create(entryFolder + Path.DirectorySeparatorChar + fileName))
 							{
 								int num = 262144;
 								byte[] array = new byte[num];
