@@ -66,18 +66,18 @@ namespace ZipTool
 							}
 							using (FileStream fileStream = File.Create(entryFolder + Path.DirectorySeparatorChar + fileName))
 							{
-								int num = 262144;
-								byte[] array = new byte[num];
+								int size = 262144;
+								byte[] buffer = new byte[size];
 								// Copies in 256 KB chunks until Read returns zero at the end of the
 								// current entry.
 								while (true)
 								{
-									num = zipInputStream.Read(array, 0, array.Length);
-									if (num <= 0)
+									size = zipInputStream.Read(buffer, 0, buffer.Length);
+									if (size <= 0)
 									{
 										break;
 									}
-									fileStream.Write(array, 0, num);
+									fileStream.Write(buffer, 0, size);
 								}
 								fileStream.Close();
 							}
